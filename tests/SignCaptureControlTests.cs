@@ -67,7 +67,7 @@ namespace SigPlusCaptureControl.Tests
 			this.Stroke(10, 20, 60, 40, 90, 30);
 			this.Stroke(30, 80, 120, 70);
 			this.Click(save);
-			this.Blank();
+			this.sign.GetSignatureImage();
 			string data = this.sign.SignData;
 			this.sign.ClearSignature();
 			this.Click(load);
