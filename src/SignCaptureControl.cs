@@ -32,6 +32,27 @@ namespace SigPlusCaptureControl
 		private AxSIGPLUSLib.AxSigPlus axSigPlus1;
 		private byte[] SignImage;
 		public DateTime CapturedDateTime;
+		private string encryptionKeyData;
+
+		/// <summary>
+		/// Key data for the encrypted SigString and sig file, given by the host; saving or
+		/// loading them throws until it is set.
+		/// </summary>
+		public string EncryptionKeyData
+		{
+			get
+			{
+				if (string.IsNullOrEmpty(this.encryptionKeyData))
+				{
+					throw new InvalidOperationException("EncryptionKeyData is not set.");
+				}
+				return this.encryptionKeyData;
+			}
+			set
+			{
+				this.encryptionKeyData = value;
+			}
+		}
 
 
 		/// <summary>
@@ -237,7 +258,7 @@ namespace SigPlusCaptureControl
 			axSigPlus1.SigCompressionMode = 1;
 			axSigPlus1.EncryptionMode = 0;
 			axSigPlus1.AutoKeyStart();
-			axSigPlus1.AutoKeyData = "my encryption data";
+			axSigPlus1.AutoKeyData = this.EncryptionKeyData;
 			axSigPlus1.AutoKeyFinish();
 			// Every save and load handler repeats this exact compression, encryption-mode order
 			// and key data; a change in one must be mirrored in all, or saved signatures cannot be
@@ -253,7 +274,7 @@ namespace SigPlusCaptureControl
 			axSigPlus1.SigCompressionMode = 1;
 			axSigPlus1.EncryptionMode = 0;
 			axSigPlus1.AutoKeyStart();
-			axSigPlus1.AutoKeyData = "my encryption data";
+			axSigPlus1.AutoKeyData = this.EncryptionKeyData;
 			axSigPlus1.AutoKeyFinish();
 			axSigPlus1.EncryptionMode = 2;
 			
@@ -267,7 +288,7 @@ namespace SigPlusCaptureControl
 			axSigPlus1.SigCompressionMode = 1;
 			axSigPlus1.EncryptionMode = 0;
 			axSigPlus1.AutoKeyStart();
-			axSigPlus1.AutoKeyData = "my encryption data";
+			axSigPlus1.AutoKeyData = this.EncryptionKeyData;
 			axSigPlus1.AutoKeyFinish();
 			axSigPlus1.EncryptionMode = 2;
 		        		
@@ -281,7 +302,7 @@ namespace SigPlusCaptureControl
 			axSigPlus1.SigCompressionMode = 1;
 			axSigPlus1.EncryptionMode = 0;
 			axSigPlus1.AutoKeyStart();
-			axSigPlus1.AutoKeyData = "my encryption data";
+			axSigPlus1.AutoKeyData = this.EncryptionKeyData;
 			axSigPlus1.AutoKeyFinish();
 			axSigPlus1.EncryptionMode = 2;
 			

@@ -11,6 +11,11 @@ namespace SigPlusCaptureControl.Tests
 	{
 		private readonly SignCaptureControl sign = new SignCaptureControl();
 
+		public SignCaptureControlTests()
+		{
+			this.sign.EncryptionKeyData = "host key data";
+		}
+
 		// Raises mouse down, moves and up on the pad, as the mouse gives them.
 		private void Stroke(params int[] xy)
 		{
@@ -122,6 +127,11 @@ namespace SigPlusCaptureControl.Tests
 			try
 			{
 				this.SaveClearLoad("btnSaveSig", "btnLoadSigFile");
+				// The host's key data, not one fixed in the code, encrypts the file.
+				string saved = File.ReadAllText(@"c:\myfile.sig");
+				this.sign.EncryptionKeyData = "other key data";
+				this.Click("btnSaveSig");
+				Assert.NotEqual(saved, File.ReadAllText(@"c:\myfile.sig"));
 			}
 			finally
 			{
