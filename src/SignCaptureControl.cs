@@ -32,25 +32,21 @@ namespace SigPlusCaptureControl
 		private AxSIGPLUSLib.AxSigPlus axSigPlus1;
 		private byte[] SignImage;
 		public DateTime CapturedDateTime;
-		private string encryptionKeyData;
-
 		/// <summary>
 		/// Key data for the encrypted SigString and sig file, given by the host; saving or
 		/// loading them throws until it is set.
 		/// </summary>
-		public string EncryptionKeyData
+		public string EncryptionKeyData;
+
+		private string KeyData
 		{
 			get
 			{
-				if (string.IsNullOrEmpty(this.encryptionKeyData))
+				if (string.IsNullOrEmpty(this.EncryptionKeyData))
 				{
 					throw new InvalidOperationException("EncryptionKeyData is not set.");
 				}
-				return this.encryptionKeyData;
-			}
-			set
-			{
-				this.encryptionKeyData = value;
+				return this.EncryptionKeyData;
 			}
 		}
 
@@ -258,7 +254,7 @@ namespace SigPlusCaptureControl
 			axSigPlus1.SigCompressionMode = 1;
 			axSigPlus1.EncryptionMode = 0;
 			axSigPlus1.AutoKeyStart();
-			axSigPlus1.AutoKeyData = this.EncryptionKeyData;
+			axSigPlus1.AutoKeyData = this.KeyData;
 			axSigPlus1.AutoKeyFinish();
 			// Every save and load handler repeats this exact compression, encryption-mode order
 			// and key data; a change in one must be mirrored in all, or saved signatures cannot be
@@ -274,7 +270,7 @@ namespace SigPlusCaptureControl
 			axSigPlus1.SigCompressionMode = 1;
 			axSigPlus1.EncryptionMode = 0;
 			axSigPlus1.AutoKeyStart();
-			axSigPlus1.AutoKeyData = this.EncryptionKeyData;
+			axSigPlus1.AutoKeyData = this.KeyData;
 			axSigPlus1.AutoKeyFinish();
 			axSigPlus1.EncryptionMode = 2;
 			
@@ -288,7 +284,7 @@ namespace SigPlusCaptureControl
 			axSigPlus1.SigCompressionMode = 1;
 			axSigPlus1.EncryptionMode = 0;
 			axSigPlus1.AutoKeyStart();
-			axSigPlus1.AutoKeyData = this.EncryptionKeyData;
+			axSigPlus1.AutoKeyData = this.KeyData;
 			axSigPlus1.AutoKeyFinish();
 			axSigPlus1.EncryptionMode = 2;
 		        		
@@ -302,7 +298,7 @@ namespace SigPlusCaptureControl
 			axSigPlus1.SigCompressionMode = 1;
 			axSigPlus1.EncryptionMode = 0;
 			axSigPlus1.AutoKeyStart();
-			axSigPlus1.AutoKeyData = this.EncryptionKeyData;
+			axSigPlus1.AutoKeyData = this.KeyData;
 			axSigPlus1.AutoKeyFinish();
 			axSigPlus1.EncryptionMode = 2;
 			
