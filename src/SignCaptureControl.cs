@@ -147,7 +147,7 @@ namespace SigPlusCaptureControl
 			this.btnSaveSig.Size = new System.Drawing.Size(80, 32);
 			this.btnSaveSig.TabIndex = 5;
 			this.btnSaveSig.Text = "Save Sig File";
-			this.btnSaveSig.Click += new System.EventHandler(this.btnSaveSig_Click_1);
+			this.btnSaveSig.Click += new System.EventHandler(this.btnSaveSig_Click);
 			// 
 			// groupBox2
 			// 
@@ -177,7 +177,7 @@ namespace SigPlusCaptureControl
 			this.btnSaveSigString.Size = new System.Drawing.Size(96, 32);
 			this.btnSaveSigString.TabIndex = 7;
 			this.btnSaveSigString.Text = "Save SigString";
-			this.btnSaveSigString.Click += new System.EventHandler(this.btnSaveSigString_Click_1);
+			this.btnSaveSigString.Click += new System.EventHandler(this.btnSaveSigString_Click);
 			// 
 			// btnSaveImage
 			// 
@@ -208,7 +208,7 @@ namespace SigPlusCaptureControl
 			this.Controls.Add(this.btnSign);
 			this.Name = "SignCaptureControl";
 			this.Size = new System.Drawing.Size(536, 200);
-			this.Load += new System.EventHandler(this.Form1_Load);
+			this.Load += new System.EventHandler(this.SignCaptureControl_Load);
 			this.groupBox1.ResumeLayout(false);
 			this.groupBox2.ResumeLayout(false);
 			((System.ComponentModel.ISupportInitialize)(this.axSigPlus1)).EndInit();
@@ -248,7 +248,7 @@ namespace SigPlusCaptureControl
 			this.ClearSignature(this,new EventArgs());
 		}
 
-		private void btnSaveSigString_Click_1(object sender, System.EventArgs e)
+		private void btnSaveSigString_Click(object sender, System.EventArgs e)
 		{
 		
 			axSigPlus1.SigCompressionMode = 1;
@@ -279,7 +279,7 @@ namespace SigPlusCaptureControl
 			axSigPlus1.SigString = strSig;
 		}
 
-		private void btnSaveSig_Click_1(object sender, System.EventArgs e)
+		private void btnSaveSig_Click(object sender, System.EventArgs e)
 		{
 			axSigPlus1.SigCompressionMode = 1;
 			axSigPlus1.EncryptionMode = 0;
@@ -305,7 +305,7 @@ namespace SigPlusCaptureControl
 			axSigPlus1.ImportSigFile(@"c:\myfile.sig");
        	}
 
-		private void Form1_Load(object sender, System.EventArgs e)
+		private void SignCaptureControl_Load(object sender, System.EventArgs e)
 		{
          }
 				
