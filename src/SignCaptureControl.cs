@@ -329,14 +329,11 @@ namespace SigPlusCaptureControl
 				axSigPlus1.ImageYSize = 150;
 				axSigPlus1.ImagePenWidth = 8;
 				
-				// The bitmap buffer must be written before its size or bytes are read, and closed
+				// The bitmap buffer must be written before its bytes are read, and closed
 				// only after the bytes are copied out.
 				axSigPlus1.BitMapBufferWrite();
-				long count = axSigPlus1.BitMapBufferSize();
 				
-				Byte[] buff = new Byte[count];
-
-				buff = (Byte[])axSigPlus1.GetBitmapBufferBytes();
+				Byte[] buff = (Byte[])axSigPlus1.GetBitmapBufferBytes();
 				
 				axSigPlus1.BitMapBufferClose();
 				SignImage = buff;

@@ -211,11 +211,6 @@ namespace AxSIGPLUSLib
 			}
 		}
 
-		public int BitMapBufferSize()
-		{
-			return this.buffer.Length;
-		}
-
 		public object GetBitmapBufferBytes()
 		{
 			return this.buffer;
